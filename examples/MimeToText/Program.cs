@@ -62,7 +62,7 @@ namespace Evveto.Formativ.Utilities.Examples
 				string charset = mime.GetParameterValue(contentType, "charset");
 				Encoding encoding = Encoding.GetEncoding(0 < charset.Length ? charset : "US-ASCII");
 				string text;
-				if (mime.GetContentTransferEncodingValue(fields["Content-Transfer-Encoding"] ?? string.Empty) == "quoted-printable")
+				if (0 == string.Compare(mime.GetContentTransferEncodingValue(fields["Content-Transfer-Encoding"] ?? string.Empty), "quoted-printable", true))
 				{
 					text = mime.DecodeQuotedPrintable(body, Encoding.Latin1, encoding);
 				}
