@@ -62,9 +62,14 @@ namespace Evveto.Formativ.Utilities.Examples
 				string charset = mime.GetParameterValue(contentType, "charset");
 				Encoding encoding = Encoding.GetEncoding(0 < charset.Length ? charset : "US-ASCII");
 				string text;
-				if (0 == string.Compare(mime.GetContentTransferEncodingValue(fields["Content-Transfer-Encoding"] ?? string.Empty), "quoted-printable", true))
+				string transferEncoding = mime.GetContentTransferEncodingValue(fields["Content-Transfer-Encoding"] ?? string.Empty);
+				if (0 == string.Compare(transferEncoding, "quoted-printable", true))
 				{
 					text = mime.DecodeQuotedPrintable(body, Encoding.Latin1, encoding);
+				}
+				else if (0 == string.Compare(transferEncoding, "base64", true))
+				{
+					text = encoding.GetString(Convert.FromBase64String(body));
 				}
 				else
 				{

@@ -67,12 +67,9 @@ namespace Evveto.Formativ.Utilities.Tests
 				Assert.Equal(string.Empty, message);
 
 				File.WriteAllText(Path.Combine(sub, "f"), "x");
-				Assert.False(IoHelper.DeleteDirectory(sub, out message));
-				Assert.StartsWith("Failed to delete directory '" + sub + "'", message);
 				Assert.False(IoHelper.CreateDirectory(Path.Combine(sub, "f", "g"), out message));
 				Assert.StartsWith("Failed to create directory '", message);
 
-				File.Delete(Path.Combine(sub, "f"));
 				Assert.True(IoHelper.DeleteDirectory(sub, out message));
 				Assert.False(Directory.Exists(sub));
 			}
@@ -96,6 +93,7 @@ namespace Evveto.Formativ.Utilities.Tests
 			Assert.Equal(new[] { "a", "b", "c" }, StringHelper.Split("a::b::c", "::"));
 			Assert.True(StringHelper.IsNumeric("x123", 1));
 			Assert.False(StringHelper.IsNumeric("12a4", 0));
+			Assert.False(StringHelper.IsNumeric("12ab", 2, 2));
 			Regex left = new Regex("\\[");
 			Regex right = new Regex("\\]");
 			Assert.Equal("ac", StringHelper.StripDelimited("a[b]c", left, right));

@@ -65,6 +65,7 @@ namespace Evveto.Formativ.Utilities.Tests
 			{
 				Assert.Equal("my file:1.png", reader.UnescapeUri("my%20file%3A1.png"));
 				Assert.Equal("my file:1.png", reader.UnescapeUri("my%20file%3a1.png", "utf-8"));
+				Assert.Equal("men\u00fc.png", reader.UnescapeUri("men%C3%BC.png"));
 			}
 		}
 

@@ -10,7 +10,7 @@ namespace Evveto.Formativ.Utilities.Tests
 	/// </summary>
 	public class MimeReaderTests
 	{
-		private const string Header = "Subject: hi\r\nContent-Type: text/plain;\r\n\tname=\"=?windows-1251?B?z/Do4uXy?= =?iso-8859-1?Q?caf=E9?=\"";
+		private const string Header = "Subject: hi\r\nContent-Type: text/plain;\r\n\tname=\"=?windows-1251?B?z/Do4uXy?= =?utf-8?Q?caf=C3=A9?=\"";
 		private const string Decoded = "Content-Type: text/plain;\tname=\"\u041f\u0440\u0438\u0432\u0435\u0442caf\u00e9\"";
 
 		[Fact]
@@ -97,7 +97,7 @@ namespace Evveto.Formativ.Utilities.Tests
 		{
 			using (MimeReader reader = new MimeReader())
 			{
-				Assert.Equal("caf\u00e9 ok", reader.DecodeQuotedPrintable("caf=E9 =\r\nok", Encoding.Latin1));
+				Assert.Equal("caf\u00e9 ok", reader.DecodeQuotedPrintable("caf=C3=\r\n=A9 ok", Encoding.UTF8));
 				Assert.Equal("caf\u00e9", reader.DecodeQuotedPrintable("caf=C3=A9", Encoding.ASCII, Encoding.UTF8));
 				Assert.Equal("(c) 1/2 ? a=b", reader.DecodeQuotedPrintable("=A9 =BD =E9 a=3Db", Encoding.ASCII));
 			}

@@ -283,15 +283,22 @@ namespace Evveto.Formativ.Utilities
 				{
 					StringBuilder stringBuilder = new StringBuilder( str.Length - matches.Count*2 );
 					int startIndex = 0;
-					byte unicodeByte;
+					// escapes in a row are decoded together, as UTF-8 takes several bytes for one char
+					byte[] unicodeBytes = new byte[ matches.Count ];
+					int count = 0;
 
 					foreach (Match match in matches)
 					{
+						if( startIndex < match.Index )
+						{
+							stringBuilder.Append( Encoding.UTF8.GetString( unicodeBytes , 0 , count ) );
+							count = 0;
+						}
 						stringBuilder.Append( str , startIndex , match.Index - startIndex );
-						unicodeByte = Convert.ToByte( match.Groups[ 1 ].Value, 16 );
-						stringBuilder.Append( Convert.ToChar( unicodeByte ) );
+						unicodeBytes[ count++ ] = Convert.ToByte( match.Groups[ 1 ].Value, 16 );
 						startIndex = match.Index + match.Length;
 					}
+					stringBuilder.Append( Encoding.UTF8.GetString( unicodeBytes , 0 , count ) );
 					stringBuilder.Append( str , startIndex , str.Length - startIndex );
 					str = stringBuilder.ToString();
 				}

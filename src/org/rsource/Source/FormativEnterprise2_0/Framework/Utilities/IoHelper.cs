@@ -273,7 +273,7 @@ namespace Evveto.Formativ.Utilities
 				// Check if directory exists
 				if (Directory.Exists(path))
 				{
-					Directory.Delete(path);
+					Directory.Delete(path, true);
 				}
 				success = true;
 			}

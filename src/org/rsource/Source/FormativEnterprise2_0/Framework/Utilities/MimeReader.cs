@@ -428,30 +428,37 @@ namespace Evveto.Formativ.Utilities
 				{
 					StringBuilder printBuilder = new StringBuilder(res.Length - matches.Count * 2);
 
-					byte[] hexbyte = new byte[1];
+					// hex chars in a row are decoded together, as a multi-byte charset takes several for one char
+					byte[] hexbyte = new byte[matches.Count];
+					int count = 0;
 					int index = 0;
 					bool bAscii = (0 == string.Compare(encoding.EncodingName, Encoding.ASCII.EncodingName, false, CultureInfo.InvariantCulture));
-					string str;
 					foreach (Match entry in matches)
 					{
+						if (index < entry.Index)
+						{
+							printBuilder.Append(encoding.GetString(hexbyte, 0, count));
+							count = 0;
+						}
 						// append ordinary char
 						printBuilder.Append(res, index, entry.Index - index);
 
 						// append mime char from hex char
-						hexbyte[0] = Convert.ToByte(entry.Groups[1].Value, 16);
+						hexbyte[count] = Convert.ToByte(entry.Groups[1].Value, 16);
 
-						if (bAscii && 0x7F < hexbyte[0])
+						if (bAscii && 0x7F < hexbyte[count])
 						{
-							str = ByteToAscii(hexbyte[0]);
+							printBuilder.Append(encoding.GetString(hexbyte, 0, count));
+							printBuilder.Append(ByteToAscii(hexbyte[count]));
+							count = 0;
 						}
 						else
 						{
-							str = encoding.GetString(hexbyte);
+							count++;
 						}
-
-						printBuilder.Append(str);
 						index = entry.Index + entry.Length;
 					}
+					printBuilder.Append(encoding.GetString(hexbyte, 0, count));
 					printBuilder.Append(res, index, res.Length - index);
 					res = printBuilder.ToString();
 				}

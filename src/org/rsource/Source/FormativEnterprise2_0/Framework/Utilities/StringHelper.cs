@@ -37,13 +37,13 @@ namespace Evveto.Formativ.Utilities
 		/// </summary>
 		public static bool IsNumeric(string text, int startIndex, int count)
 		{
-			if (count > text.Length)
+			if (startIndex + count > text.Length)
 			{
-				count = text.Length;
+				count = text.Length - startIndex;
 			}
 
 			bool bNumeric = true;
-			for (int i = startIndex; i < count && bNumeric != false; i++)
+			for (int i = startIndex; i < startIndex + count && bNumeric != false; i++)
 			{
 				bNumeric = char.IsDigit(text[i]);
 			}
