@@ -188,8 +188,8 @@ namespace Evveto.Formativ.Utilities
 					str = spaceNewLineRegex.Replace( str , "\r\n" );
 
 					//Replace '(\r\n){3,}' with '\r\n\r\n'
-					Regex threeNwRegex = new TripleNewLineRegex();
-					str = threeNwRegex.Replace( str , "\r\n\r\n" );
+					Regex tripleNewLineRegex = new TripleNewLineRegex();
+					str = tripleNewLineRegex.Replace( str , "\r\n\r\n" );
 				}
 				else
 				{
@@ -227,8 +227,8 @@ namespace Evveto.Formativ.Utilities
 			string str = html;
 			if( 0 < str.Length)
 			{
-				Regex peNameRegex = new ContentIdInTagRegex();
-				MatchCollection matches = peNameRegex.Matches( str );
+				Regex contentIdRegex = new ContentIdInTagRegex();
+				MatchCollection matches = contentIdRegex.Matches( str );
 
 				if( 0 < matches.Count )
 				{
@@ -237,10 +237,10 @@ namespace Evveto.Formativ.Utilities
 
 					foreach (Match match in matches)
 					{
-						string before1 = match.Groups[1].Value;
+						string prefix = match.Groups[1].Value;
 						string key = match.Groups[3].Value;
 						string uri = match.Groups[4].Value;
-						string after1 = match.Groups[5].Value;
+						string suffix = match.Groups[5].Value;
 
 						string value = contentIDs.Get( key );
 						if( value == null )
@@ -249,7 +249,7 @@ namespace Evveto.Formativ.Utilities
 							value = IoHelper.GetLegalFileName( value );
 							contentIDs.Add( key , value );
 						}
-						string after = before1 + value + after1;
+						string after = prefix + value + suffix;
 
 						stringBuilder.Append( str , startIndex , match.Index - startIndex);
 						stringBuilder.AppendFormat("<!-- {0}\r\n{1}\r\n-->{2}", comment, match.Value, after);
@@ -277,8 +277,8 @@ namespace Evveto.Formativ.Utilities
 			if( 0 < str.Length )
 			{
 				//%[0-9A-F]{2} or %[\u4e00-\u9fa5]
-				Regex hexToAsciiRegex = new UriHexEncodingRegex();
-				MatchCollection matches = hexToAsciiRegex.Matches( str );
+				Regex hexEncodingRegex = new UriHexEncodingRegex();
+				MatchCollection matches = hexEncodingRegex.Matches( str );
 				if( 0 < matches.Count )
 				{
 					StringBuilder stringBuilder = new StringBuilder( str.Length - matches.Count*2 );
@@ -308,9 +308,7 @@ namespace Evveto.Formativ.Utilities
 
 		public string UnescapeUri(string uri, string charSet )
 		{
-			string result = UnescapeUri( uri );
-
-			return result;
+			return UnescapeUri( uri );
 		}
 	}
 }
