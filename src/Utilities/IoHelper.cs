@@ -13,7 +13,7 @@ namespace Evveto.Formativ.Utilities
 	public sealed class IoHelper
 	{
 		private const string DEFAULT_ILLEGAL_WIN_FILENAME_CHARS_REPLACE = "_";
-		private const string DECIMAL_BACK_PATH = "..";
+		private const string BACK_PATH = "..";
 		private const int IO_BUFFER_SIZE = 4096;
 
 		private IoHelper()
@@ -92,7 +92,7 @@ namespace Evveto.Formativ.Utilities
 					{
 						path.Append(sep);
 					}
-					path.Append(DECIMAL_BACK_PATH);
+					path.Append(BACK_PATH);
 				}
 
 				// go forward

@@ -141,7 +141,7 @@ namespace Evveto.Formativ.Utilities
 					string charset;
 					string strValue;
 					string strWord;
-					string msgIdentity;
+					string message;
 					foreach (Match entry in matches)
 					{
 						charset  = entry.Groups[1].Value;
@@ -154,8 +154,8 @@ namespace Evveto.Formativ.Utilities
 						}
 						catch (Exception ex)
 						{
-							msgIdentity = string.Format(Globals.IdsEncodingNotAvailable, charset, ex.Message);
-							throw new Exception(msgIdentity);
+							message = string.Format(Globals.IdsEncodingNotAvailable, charset, ex.Message);
+							throw new Exception(message);
 						}
 						
 						if (null != encoding)
@@ -523,7 +523,7 @@ namespace Evveto.Formativ.Utilities
 			}
 			else if (AsciiUpperA <= code && code <= AsciiUpperF)
 			{
-				val = (byte)(val - 55);  // AsciiUpperA - 10
+				val = (byte)(val - AsciiUpperA + 10);
 			}
 			else
 			{
